@@ -1,0 +1,7 @@
+namespace DrataTo
+{
+    /// <summary>
+    /// Supplies a base address from platform code.
+    /// </summary>
+    public interface IBaseUrl { string Get(); }
+}

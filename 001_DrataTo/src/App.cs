@@ -3,7 +3,6 @@ using System.Net.Http;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using System.Globalization;
-using DrataTo.ScanPlugin;
 
 namespace DrataTo
 {

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using System.Net.Http;
 
 using DrataTo.TO;
-using DrataTo.DB;
 using DrataTo.Services;
 using DrataTo.Enums;
 namespace DrataTo

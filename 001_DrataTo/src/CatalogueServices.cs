@@ -235,8 +235,8 @@ namespace DrataTo
 					{
 						if (String.IsNullOrEmpty(term))
 						{
-							// type is 0 for None, 1 for Flora, and 2 for any other filter value.
-							if (filter == FloraFaunaFilter.None)
+							// type is 0 for All, 1 for Flora, and 2 for any other filter value.
+							if (filter == FloraFaunaFilter.All)
 							{
 								uri = App.BACKENDADDR + "/api/marinesearch/" + "?type=" + 0 +
 											   "&order=" + orderID +
@@ -263,7 +263,7 @@ namespace DrataTo
 							// A non-empty term becomes a path segment before the query, without
 							// encoding; for example, "crab" with Flora gives
 							// /api/marinesearch/crab?type=1&order=...
-							if (filter == FloraFaunaFilter.None)
+							if (filter == FloraFaunaFilter.All)
 							{
 								uri = App.BACKENDADDR + "/api/marinesearch/" + term +
 											   "?type=" + 0 +

@@ -241,7 +241,7 @@ namespace DrataTo
 							Request request = await new CatalogueServices().GetPark(entryID);
 							loadingView.IsRunning = false;
 
-							if (request.error == Errors.None)
+							if (request.error == Error.Success)
 							{
 								// PopAsync removes the scanner page before the detail page is
 								// pushed, so Back returns to the dashboard rather than the camera.
@@ -260,7 +260,7 @@ namespace DrataTo
 							Request request = await new CatalogueServices().GetEntry(entryID);
 							loadingView.IsRunning = false;
 
-							if (request.error == Errors.None)
+							if (request.error == Error.Success)
 							{
 								await Navigation.PopAsync();
 								await Navigation.PushAsync(new MarineDetailPage((EntryTO)request.payload));

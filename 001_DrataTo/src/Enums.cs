@@ -49,6 +49,6 @@ namespace DrataTo
     /// </summary>
     public enum PaymentState
     {
-        Initialised, InProgress, Cancelled, Authorised, Declined, Expired, Abandoned, Error
+        Initialised, InProgress, Cancelled, Authorised, Declined, Expired, Abandoned, Error, Completed
     }
 }

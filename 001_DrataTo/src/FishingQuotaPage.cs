@@ -129,10 +129,10 @@ namespace DrataTo
 				Request req = await new FormServices().PostFishingQuota(quotaLog);
 				loadingView.IsRunning = false;
 				EnableControls(true);
-				if (req.error == ErrorTypes.NoError)
+				if (req.error == Error.Success)
 				{
 					await DisplayAlert(AppResources.Information, AppResources.FishingQuotaSubmitted, "OK");
-					((App)Application.Current).ShowMainPage(Enums.PageType.Dashboard, "");
+					((App)Application.Current).ShowMainPage(PageType.Dashboard, "");
 				}
 				else
 				{
@@ -142,7 +142,7 @@ namespace DrataTo
 			};
 			btnCancel.Clicked += (sender, e) =>
 			{
-				((App)Application.Current).ShowMainPage(Enums.PageType.Dashboard, "");
+				((App)Application.Current).ShowMainPage(PageType.Dashboard, "");
 			};
 			entryEmail = new CustomEntry();
 			entryEmailConfirm = new CustomEntry();

@@ -269,12 +269,12 @@ namespace DrataTo
                 _loadingView.IsRunning = true;
                 var request = await new FormServices().AddFromPhoto(new PhotoDataTO() {Data = base64String});
                 _loadingView.IsRunning = false;
-                if (request.error == RequestError.None)
+                if (request.error == Error.Success)
                 {
                     // On success, the payload is taken to be a PhotoTO that holds the server's
                     // photo id.
                     var photoResponse = (PhotoTO)request.payload;
-                    if (_phototype == PhotoType.IdCard)
+                    if (_phototype == PhotoType.Idcard)
                     {
                         // Only one side of the identity card is photographed here, so the back id
                         // is set to an empty string.
@@ -293,7 +293,7 @@ namespace DrataTo
                         // on this page so they can try again.
                         var lastrequest = await new FormServices().PostRecreationalLicense(_marineRecreationalLicenseTO);
                         _loadingView.IsRunning = false;
-                        if (lastrequest.error == RequestError.None)
+                        if (lastrequest.error == Error.Success)
                         {
                             await DisplayAlert(AppResources.Information,AppResources.LicenseSumitted, "OK");
 

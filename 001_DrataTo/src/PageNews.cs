@@ -194,7 +194,7 @@ namespace DrataTo
 					 this.loadingView.IsRunning = true;
 					 Request request = await new CatalogueServices().GetNews(this.page + 1, this.pagesize);
 
-					 if (request.error == Errors.None)
+					 if (request.error == Error.Success)
 					 {
 						 List<NewsTO> lstNews = (List<NewsTO>)request.payload;
 
@@ -273,7 +273,7 @@ namespace DrataTo
 			// loaded can appear twice.
 			Request request = await new CatalogueServices().GetNews(page, pagesize);
 
-			if (request.error == Errors.None)
+			if (request.error == Error.Success)
 			{
 				List<NewsTO> lstNews = (List<NewsTO>)request.payload;
 			

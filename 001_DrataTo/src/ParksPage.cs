@@ -81,7 +81,7 @@ namespace DrataTo
                     var lng = position.Longitude.ToString();
 
                     var response = await new CatalogueServices().GetNearestParks(lat, lng);
-                    if (response.error == Error.NoError)
+                    if (response.error == Error.Success)
                     {
                         // The nearest-park payload is passed with imagefullqualified false because
                         // its photo path is relative and ParkDetail prepends the backend address.
@@ -141,7 +141,7 @@ namespace DrataTo
                     // was already prefixed and would be prefixed twice by ParkDetail.
                     var response = await new CatalogueServices().GetPark(((ParkTO)e.Item).Id);
                     loadingView.IsRunning = false;
-                    if (response.error == Error.NoError)
+                    if (response.error == Error.Success)
                     {
                         await Navigation.PushAsync(new ParkDetail((ParkTO)response.payload, false));
                     }
@@ -176,7 +176,7 @@ namespace DrataTo
                     {
                         
                         var response = await new CatalogueServices().GetParks(page + 1, pagesize);
-                        if (response.error == Error.NoError)
+                        if (response.error == Error.Success)
                         {
 
                             foreach (var park in (List<ParkTO>)response.payload)
@@ -254,7 +254,7 @@ namespace DrataTo
             try
             {
                 var response = await new CatalogueServices().GetParks(page, pagesize);
-                if (response.error == Error.NoError)
+                if (response.error == Error.Success)
                 {
                     foreach (var park in (List<ParkTO>)response.payload)
 

@@ -147,7 +147,7 @@ namespace DrataTo
                         loadingView.IsRunning = false;
                         buttonRetry.IsEnabled = true;
 
-                        if (request.error == Request.Errors.None)
+                        if (request.error == Error.Success)
                         {
                             DrataTo.TO.ResponsePayOrderTO payment = (DrataTo.TO.ResponsePayOrderTO)request.payload;
                             url = payment.url;
@@ -240,7 +240,7 @@ namespace DrataTo
                     Request request = await new FormServices().GetPaymentStatus(dicParams["ProviderRef"]);
 
                     DrataTo.TO.PaymentStatusTO paymentStatus = null;
-                    if (request.error == Request.Errors.None)
+                    if (request.error == Error.Success)
                     {
                         paymentStatus = (DrataTo.TO.PaymentStatusTO)request.payload;
                         

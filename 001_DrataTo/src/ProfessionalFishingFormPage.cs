@@ -197,7 +197,7 @@ namespace DrataTo
 				// The vessel is checked with the service before anything is posted. A failed check
 				// ends the submit with no application sent.
 				var verifyVessel = await new Services.FormServices().VerifyVesselForForm(entryVesselReg.Text, (int)formType);
-				if (verifyVessel.error != Enums.Error.OK)
+				if (verifyVessel.error != Error.Success)
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.ErrorVerifyVessel, "OK");
 					loadingView.IsRunning = false;
@@ -210,7 +210,7 @@ namespace DrataTo
 				var result = await new Services.FormServices().PostMarineLicense(licenseTO);
 				loadingView.IsRunning = false;
 				EnableControls(true);
-				if (result.error == Enums.Error.OK)
+				if (result.error == Error.Success)
 				{
 					await this.DisplayAlert(AppResources.Information, AppResources.ProfessionalLicenseSumitted, "OK");
 					((App)Application.Current).ShowMainPage(PageType.Dashboard, "");

@@ -37,7 +37,7 @@ using Plugin.Media.Abstractions;
 
             // Stays empty for any other form type, so the header then shows no title.
             string formText = "";
-            if (formType == FormType.RecreationalBFTFishingLicense)
+            if (formType == FormType.RecreationalFishingLicense)
             {
                 formText = bEnglish ? "BFT Authorisation" : "Awtorizzazzjoni għat-Tonn";
             }
@@ -193,7 +193,7 @@ using Plugin.Media.Abstractions;
                     EnableControls(true);
                     // On success the user is taken to the dashboard; the dolphinfish form shows a
                     // message that no payment is needed.
-                    if (response.error == Request.Errors.None)
+                    if (response.error == Error.Success)
                     {
                         if (formType == FormType.RecreationalLampukiFishingLicense)
                         {

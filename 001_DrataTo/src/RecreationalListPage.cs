@@ -62,7 +62,7 @@ namespace DrataTo
 			// until the period request completes.
 			Request req = await new FormServices().GetRecreationalLicensePeriod();
 			loadingView.IsRunning = false;
-			if(req.error == ErrorTypes.NoError)
+			if(req.error == Error.Success)
 			{
 				DrataTo.TO.MarineRecreationalLicenseSettingTO c = (DrataTo.TO.MarineRecreationalLicenseSettingTO)req.payload;
 				// Both window bounds are inclusive and compared against local device time, so on

@@ -10,7 +10,7 @@ namespace DrataTo.Enums
     /// </summary>
     public enum VesselType
     {
-        UNKOWN, MFC, VALLETTA, S, EVRIVIK, MFB
+        UNKOWN, MFC, VALLETTA, S, EVRIVIK, MFB, MFA
     }
 
     /// <summary>

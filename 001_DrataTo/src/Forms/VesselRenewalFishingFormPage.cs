@@ -98,7 +98,7 @@ namespace DrataTo.Forms
 
             var stckForm = new StackLayout
             {
-                Padding = new Thickness(10, OnPlatform(iOS: 30, Android:20, WinPhone:0), 10, 10),
+                Padding = new Thickness(10, OnPlatform(30, 20, 0), 10, 10),
                 Children =
                 {
                     new CustomLabel { Text = AppResources.Name.ToUpper(), FontAttributes = FontAttributes.Bold },

@@ -85,7 +85,7 @@ namespace DrataTo.Phone
                 return new MemoryStream(await client.GetByteArrayAsync(uri));
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new PhoneStorage();
 
         public void OpenUriAction(Uri uri)
         {
@@ -120,6 +120,28 @@ namespace DrataTo.Phone
             {
             }
         }
+    }
+
+    /// <summary>The app's private storage (the image cache), in a temporary folder.</summary>
+    public class PhoneStorage : IIsolatedStorageFile
+    {
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "drata-phone-storage");
+
+        static string Full(string path) => Path.Combine(Root, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+            Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
     }
 
     public class PhoneResources : ISystemResourcesProvider

@@ -248,7 +248,7 @@ namespace DrataTo.Phone
                                 return () => ((ITableViewController)table).Model.RowSelected(section, row);
                         }
                 foreach (var view in all.OfType<View>().Where(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
-                    if (Match(ImageName(view)) || Match(LabelText(view)))
+                    if (Match(ImageName(view)) || Match(LabelText(view)) || (view is Image && Caption(view).Any(Match)))
                         return () => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
             }
             return null;
@@ -419,6 +419,10 @@ namespace DrataTo.Phone
                 default: return null;
             }
         }
+
+        /// <summary>The labels beside a picture in its layout, as its caption.</summary>
+        static IEnumerable<string> Caption(Element view) =>
+            view.Parent is Layout layout ? layout.Children.Select(LabelText).Where(t => t != null) : Enumerable.Empty<string>();
 
         static string LabelText(Element view)
         {

@@ -246,7 +246,7 @@ namespace DrataTo
 								// PopAsync removes the scanner page before the detail page is
 								// pushed, so Back returns to the dashboard rather than the camera.
 								await Navigation.PopAsync();
-								await Navigation.PushAsync(new ParkDetail((ParkTO)request.payload));
+								await Navigation.PushAsync(new ParkDetail((ParkTO)request.payload, false));
 							}
 							else
 							{

@@ -261,16 +261,22 @@ namespace DrataTo
 			base.OnAppearing();
 		}
 
+		bool bInit;
+
 		async void Page_Appearing(object sender, EventArgs e)
 		{
+			// The first page loads only once, so coming back from a detail page keeps the rows
+			// as they are instead of adding page 1 again.
+			if (bInit)
+				return;
+			bInit = true;
 			await this.UpdateData();
 		}
 
 		async Task<bool> UpdateData()
 		{
 			this.loadingView.IsRunning = true;
-			// Each appearance fetches the current page again and appends it, so items already
-			// loaded can appear twice.
+			// Runs once per page, from its first appearance; later pages come from scrolling.
 			Request request = await new CatalogueServices().GetNews(page, pagesize);
 
 			if (request.error == Error.Success)

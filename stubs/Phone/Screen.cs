@@ -173,6 +173,8 @@ namespace DrataTo.Phone
         void UpdateShown()
         {
             var page = Shown;
+            foreach (var web in Descendants(page).OfType<WebView>())
+                LoadFirst(web);
             if (page == shown)
                 return;
             var old = shown;
@@ -182,8 +184,6 @@ namespace DrataTo.Phone
                 if (e is VisualElement v)
                     v.IsPlatformEnabled = true;
             page?.SendAppearing();
-            foreach (var web in Descendants(page).OfType<WebView>())
-                LoadFirst(web);
         }
 
         void LoadFirst(WebView web)
@@ -459,6 +459,7 @@ namespace DrataTo.Phone
             if (html == null)
                 return null;
             html = Regex.Replace(html, @"<head>.*?</head>|<style>.*?</style>|<title>.*?</title>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, @"<img[^>]*src=""([^""]*)""[^>]*>", "\n(picture) $1\n", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, @"<br\s*/?>|</p>|</h\d>|</div>|</li>", "\n", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, @"<[^>]*>", "");
             html = WebUtility.HtmlDecode(html).Replace('\u00a0', ' ');
@@ -506,8 +507,7 @@ namespace DrataTo.Phone
                             sb.AppendLine("(picture) " + ImageName(i));
                         break;
                     case DatePicker d:
-                        sb.AppendLine("{" + (fields.Count + dateFields.IndexOf(d) + 1) + "} date: " +
-                            (d is Controls.CustomDatePicker c && c.NullableDate == null ? c.Format : d.Date.ToString("d/M/yyyy")));
+                        sb.AppendLine("{" + (fields.Count + dateFields.IndexOf(d) + 1) + "} date: " + d.Date.ToString("d/M/yyyy"));
                         break;
                     case Picker p:
                         sb.AppendLine("<" + (pickers.IndexOf(p) + 1) + "> " + p.Title + ": " +
@@ -522,7 +522,7 @@ namespace DrataTo.Phone
                         break;
                     case InputView input:
                         var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder;
-                        sb.AppendLine("{" + (fields.IndexOf(input) + 1) + "} " + placeholder + ": " + ((input as Entry)?.Text ?? (input as Editor)?.Text));
+                        sb.AppendLine("{" + (fields.IndexOf(input) + 1) + "} " + (string.IsNullOrEmpty(placeholder) ? "" : placeholder + ": ") + ((input as Entry)?.Text ?? (input as Editor)?.Text));
                         break;
                     case ListView list:
                         foreach (var cell in Cells(list))
@@ -544,6 +544,9 @@ namespace DrataTo.Phone
                             sb.AppendLine(HtmlToText(html.Html));
                         else if (web.Source is UrlWebViewSource url)
                             sb.AppendLine("(web page) " + url.Url + Fetch(url.Url));
+                        break;
+                    case ZXingScannerPage scanner when scanner.IsScanning:
+                        sb.AppendLine("(camera scanning: hold a QR code up with scan TEXT)");
                         break;
                     case ActivityIndicator busy when busy.IsRunning:
                         sb.AppendLine("(busy)");

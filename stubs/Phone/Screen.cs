@@ -380,7 +380,7 @@ namespace DrataTo.Phone
             return true;
         }
 
-        static IEnumerable<Element> Descendants(Element root)
+        public static IEnumerable<Element> Descendants(Element root)
         {
             if (root == null)
                 yield break;

@@ -101,10 +101,10 @@ namespace DrataTo.Tests
             this.backends = backends;
         }
 
-        protected Screen Start(string token = null, RunningBackend backend = null)
+        protected Screen Start(string token = null, string url = null)
         {
             screen?.Close();
-            screen = new Screen(output).Start((backend ?? backends.Full).Url, token, Path.GetTempFileName());
+            screen = new Screen(output).Start(url ?? backends.Full.Url, token, Path.GetTempFileName());
             return screen;
         }
 

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: ExportRenderer(typeof(DrataTo.AlternateWebView), typeof(BaseUrlWebViewRenderer))]
+[assembly: Dependency(typeof(BaseUrl_Android))]
 namespace DrataTo.Droid
 {
     public class BaseUrlWebViewRenderer

@@ -439,7 +439,7 @@ namespace DrataTo.Phone
                 return button.Text;
             var beside = grid.Children.Where(c => c != button && Grid.GetRow(c) == Grid.GetRow(button) && Grid.GetColumn(c) == Grid.GetColumn(button));
             var names = beside.SelectMany(Descendants).Select(e => LabelText(e) ?? ImageName(e)).Where(s => !string.IsNullOrEmpty(s));
-            return string.Join(" ", names.Select(n => n + " ")).Trim();
+            return string.Join(" ", names);
         }
 
         static string CellText(Cell cell)
@@ -489,7 +489,10 @@ namespace DrataTo.Phone
             var page = Shown;
             var sb = new StringBuilder();
             sb.AppendLine("== " + (page?.Title ?? "") + " ==");
-            foreach (var e in Descendants(page).Where(Visible))
+            var tiles = Descendants(page).OfType<Button>().Where(b => string.IsNullOrEmpty(b.Text) && b.Parent is Grid)
+                .SelectMany(b => ((Grid)b.Parent).Children.Where(c => c != b && Grid.GetRow(c) == Grid.GetRow(b) && Grid.GetColumn(c) == Grid.GetColumn(b)))
+                .SelectMany(Descendants).ToHashSet();
+            foreach (var e in Descendants(page).Where(Visible).Where(e => !tiles.Contains(e)))
             {
                 switch (e)
                 {
@@ -499,12 +502,11 @@ namespace DrataTo.Phone
                     case Label l when !string.IsNullOrWhiteSpace(LabelText(l)):
                         sb.AppendLine((l.GestureRecognizers.Count > 0 ? "(tap) " : "") + LabelText(l));
                         break;
-                    case Image i when i.GestureRecognizers.Count > 0 && !(i.Parent is Layout layout && layout.Children.OfType<Button>().Any()):
+                    case Image i when i.GestureRecognizers.Count > 0:
                         sb.AppendLine("(tap image) " + ImageName(i));
                         break;
                     case Image i when i.Source is UriImageSource || (i.Source is FileImageSource f && Path.IsPathRooted(f.File)):
-                        if (!(i.Parent is Grid g && g.Children.OfType<Button>().Any()))
-                            sb.AppendLine("(picture) " + ImageName(i));
+                        sb.AppendLine("(picture) " + ImageName(i));
                         break;
                     case DatePicker d:
                         sb.AppendLine("{" + (fields.Count + dateFields.IndexOf(d) + 1) + "} date: " + d.Date.ToString("d/M/yyyy"));

@@ -6,6 +6,7 @@ using System.Net;
 using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using DrataTo.TO;
 
 namespace DrataTo.Backend
 {
@@ -50,7 +51,7 @@ namespace DrataTo.Backend
 
             // ---- catalogue ----
             app.MapGet("/api/marineparks/{id:int}", (int id) =>
-                data.Parks.FirstOrDefault(p => p.Id == id) is Park park ? Results.Json(park) : Results.NotFound());
+                data.Parks.FirstOrDefault(p => p.Id == id) is ParkTO park ? Results.Json(park) : Results.NotFound());
 
             app.MapGet("/api/marineparks", (int page, int pageSize) => Page(data.Parks, page, pageSize));
 
@@ -186,7 +187,7 @@ namespace DrataTo.Backend
 
             app.MapPost("/api/v1/marine/marinelicense", async (HttpRequest request) =>
             {
-                var license = await Body<MarineLicense>(request);
+                var license = await Body<MarineLicenseTO>(request);
                 if (license == null || string.IsNullOrEmpty(license.IdCard))
                     return Results.BadRequest();
                 lock (store)
@@ -228,7 +229,7 @@ namespace DrataTo.Backend
 
             app.MapPost("/api/v1/marine/fishingquotaLog", async (HttpRequest request) =>
             {
-                var log = await Body<QuotaLog>(request);
+                var log = await Body<FishingQuoteLogTO>(request);
                 if (log == null || string.IsNullOrEmpty(log.Vessel))
                     return Results.BadRequest();
                 lock (store)

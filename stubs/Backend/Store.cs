@@ -1,78 +1,15 @@
 // Stand-in for the agency's web API: the data it serves (read from a data file) and what the
 // app posts to it, kept in memory while it runs.
 using System.Text.Json;
+using DrataTo.TO;
 
 namespace DrataTo.Backend
 {
-    /// <summary>Payment states in the order the app reads them.</summary>
-    public enum PaymentState
+    /// <summary>A catalogue entry with the phylum and order it is filed under.</summary>
+    public class Entry : EntryTO
     {
-        Initialised, InProgress, Cancelled, Authorised, Declined, Expired, Abandoned, Error, Completed
-    }
-
-    public class Entry
-    {
-        public int Id { get; set; }
         public int PhylumId { get; set; }
         public int OrderId { get; set; }
-        public string Name { get; set; }
-        public string Namemt { get; set; }
-        public string Scientificname { get; set; }
-        public string Description { get; set; }
-        public string DescriptionMT { get; set; }
-        public string Videolink { get; set; }
-        public string Photo { get; set; }
-        public string Thumbnail { get; set; }
-        public string Synonyms { get; set; }
-        public string Family { get; set; }
-        public string Habitat { get; set; }
-        public string HabitatMT { get; set; }
-        public string Order { get; set; }
-        public bool Flora { get; set; }
-        public string Abundance { get; set; }
-        public string AbundanceMT { get; set; }
-        public string Phylum { get; set; }
-        public string PhylumMT { get; set; }
-        public string Toxity { get; set; }
-        public string ToxityMT { get; set; }
-        public string Threat { get; set; }
-        public string ThreatMT { get; set; }
-    }
-
-    public class Park
-    {
-        public int Id { get; set; }
-        public string Photo { get; set; }
-        public string ParkImage { get; set; }
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public double Lng { get; set; }
-        public double Lat { get; set; }
-        public string Flora { get; set; }
-        public string Fauna { get; set; }
-        public string Activities { get; set; }
-        public string Openinghours { get; set; }
-        public string DescriptionMT { get; set; }
-        public string FloraMT { get; set; }
-        public string FaunaMT { get; set; }
-        public string ActivitiesMT { get; set; }
-        public string OpeninghoursMT { get; set; }
-    }
-
-    public class News
-    {
-        public int Id { get; set; }
-        public string Date { get; set; }
-        public string Title { get; set; }
-        public string Description { get; set; }
-        public string TitleMT { get; set; }
-        public string DescriptionMT { get; set; }
-    }
-
-    public class Order
-    {
-        public int Id { get; set; }
-        public string Name { get; set; }
     }
 
     public class Vessel
@@ -94,9 +31,9 @@ namespace DrataTo.Backend
 
     public class Data
     {
-        public List<Park> Parks { get; set; } = new();
-        public List<News> News { get; set; } = new();
-        public List<Order> Orders { get; set; } = new();
+        public List<ParkTO> Parks { get; set; } = new();
+        public List<NewsTO> News { get; set; } = new();
+        public List<OrderTO> Orders { get; set; } = new();
         public List<Entry> Entries { get; set; } = new();
         public List<Vessel> Vessels { get; set; } = new();
         /// <summary>Keyed "Tuna", "Albacore", "DolphinFish".</summary>
@@ -105,63 +42,15 @@ namespace DrataTo.Backend
         public Dictionary<string, int> Fees { get; set; } = new();
     }
 
-    public class RecreationalLicense
+    public class RecreationalLicense : MarineRecreationalLicenseTO
     {
         public string Token { get; set; }
-        public string Name { get; set; }
-        public string Surname { get; set; }
-        public string Email { get; set; }
-        public string IdCard { get; set; }
-        public string FishingLicense { get; set; }
-        public int State { get; set; }
-        public bool Paid { get; set; }
-        public string Reason { get; set; }
-        public int AmountDue { get; set; }
-        public string Lang { get; set; }
-        public int Type { get; set; }
-        public int LicenseType { get; set; }
-        public string IdCardPhotoFront { get; set; }
-        public string IdCardPhotoBack { get; set; }
-        public string TmLicensePhoto { get; set; }
     }
 
-    public class MarineLicense
-    {
-        public string Name { get; set; }
-        public string Surname { get; set; }
-        public string Email { get; set; }
-        public string IdCard { get; set; }
-        public string VesselReg { get; set; }
-        public int PrimaryDistrict { get; set; }
-        public int SecondaryDistrict { get; set; }
-        public int Type { get; set; }
-        public string Lang { get; set; }
-    }
-
-    public class Renewal
+    public class Renewal : MarineProfessionalLicenseTO
     {
         public int OrderId { get; set; }
-        public string VesselReg { get; set; }
-        public string Name { get; set; }
-        public string Surname { get; set; }
-        public string RenewalRefNo { get; set; }
-        public string IdCard { get; set; }
-        public string Email { get; set; }
-        public DateTime DateFrom { get; set; }
-        public DateTime DateTo { get; set; }
-        public int AmountDue { get; set; }
-        public string Lang { get; set; }
         public bool Paid { get; set; }
-    }
-
-    public class QuotaLog
-    {
-        public string Vessel { get; set; }
-        public string Email { get; set; }
-        public DateTime ReportDate { get; set; }
-        public int Weighinkgs { get; set; }
-        public int Heads { get; set; }
-        public int Species { get; set; }
     }
 
     public class Payment
@@ -183,9 +72,9 @@ namespace DrataTo.Backend
         public Dictionary<string, int> Tokens { get; } = new();
         public Dictionary<string, byte[]> Photos { get; } = new();
         public List<RecreationalLicense> Licenses { get; } = new();
-        public List<MarineLicense> MarineLicenses { get; } = new();
+        public List<MarineLicenseTO> MarineLicenses { get; } = new();
         public List<Renewal> Renewals { get; } = new();
-        public List<QuotaLog> QuotaLogs { get; } = new();
+        public List<FishingQuoteLogTO> QuotaLogs { get; } = new();
         public Dictionary<string, Payment> Payments { get; } = new();
         int nextOrder = 1000;
 

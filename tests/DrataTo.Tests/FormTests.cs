@@ -22,12 +22,6 @@ namespace DrataTo.Tests
         string GatewayReference() =>
             ((UrlWebViewSource)Screen.Descendants(screen.Shown).OfType<WebView>().Single().Source).Url.Split('/').Last();
 
-        string Photo()
-        {
-            var file = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllBytes(file, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
-            return file;
-        }
 
         [Fact]
         public void Renewal_QrOpensTheRenewal_PayOpensTheGateway_RepeatIsAlreadyPaid()
@@ -235,7 +229,7 @@ namespace DrataTo.Tests
             Assert.NotEqual(reference, second);
             Assert.False(Store.Licenses.Single(l => l.Token == token).Paid);
 
-            Store.SetPaymentState(second, DrataTo.Backend.PaymentState.Completed);
+            Store.SetPaymentState(second, DrataTo.PaymentState.Completed);
             screen.Open("https://payments.example/return?ProviderRef=" + second);
             Assert.Contains(AppResources.Thankyou, Shown);
             Tap("EXIT");

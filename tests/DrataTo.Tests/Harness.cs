@@ -130,6 +130,14 @@ namespace DrataTo.Tests
                 screen.Type(i + 1, texts[i]);
         }
 
+        /// <summary>A picture file for the camera to take.</summary>
+        protected static string Photo()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            return file;
+        }
+
         protected static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 6);
 
         public void Dispose() => screen?.Close();

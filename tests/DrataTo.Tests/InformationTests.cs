@@ -19,12 +19,6 @@ namespace DrataTo.Tests
 
         static EmailMessenger Mail => CrossMessaging.Current.EmailMessenger;
 
-        string Photo()
-        {
-            var file = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllBytes(file, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
-            return file;
-        }
 
         [Fact]
         public void ReportSighting_PhotoDetailsAndGps_MailsTheReportWithThePhoto()

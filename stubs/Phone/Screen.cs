@@ -27,7 +27,6 @@ namespace DrataTo.Phone
     {
         public MainThread MainThread { get; } = new MainThread();
         public PhonePlatform Platform { get; }
-        public App App { get; private set; }
         public TextWriter Out { get; }
 
         /// <summary>Every alert raised so far, as "title: message".</summary>
@@ -39,7 +38,7 @@ namespace DrataTo.Phone
         readonly Dictionary<string, string> fetched = new Dictionary<string, string>();
 
         readonly List<InputView> fields = new List<InputView>();
-        readonly List<View> dateFields = new List<View>();
+        readonly List<DatePicker> dateFields = new List<DatePicker>();
         readonly List<Picker> pickers = new List<Picker>();
         readonly List<Switch> switches = new List<Switch>();
 
@@ -74,7 +73,10 @@ namespace DrataTo.Phone
             {
                 App.BACKENDADDR = backend;
                 App.SetDatabaseConnection(database, false);
-                App = string.IsNullOrEmpty(token) ? new App() : new App(token);
+                if (string.IsNullOrEmpty(token))
+                    new App();
+                else
+                    new App(token);
             });
             return this;
         }
@@ -260,13 +262,10 @@ namespace DrataTo.Phone
             Run(() =>
             {
                 if (field >= 1 && field <= fields.Count)
+                    fields[field - 1].Text = text;
+                else if (field > fields.Count && field <= fields.Count + dateFields.Count)
                 {
-                    if (fields[field - 1] is Entry entry) entry.Text = text;
-                    else if (fields[field - 1] is Editor editor) editor.Text = text;
-                    else if (fields[field - 1] is SearchBar bar) bar.Text = text;
-                }
-                else if (field > fields.Count && field <= fields.Count + dateFields.Count && dateFields[field - fields.Count - 1] is DatePicker picker)
-                {
+                    var picker = dateFields[field - fields.Count - 1];
                     picker.Date = DateTime.ParseExact(text, "d/M/yyyy", CultureInfo.InvariantCulture);
                     ((IVisualElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     ((IVisualElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
@@ -432,15 +431,16 @@ namespace DrataTo.Phone
             return label is Controls.HtmlFormattedLabel ? HtmlToText(text) : text;
         }
 
-        /// <summary>A button with no text is named by what shares its grid cell, as a tile is.</summary>
-        static string ButtonText(Button button)
-        {
-            if (!string.IsNullOrEmpty(button.Text) || !(button.Parent is Grid grid))
-                return button.Text;
-            var beside = grid.Children.Where(c => c != button && Grid.GetRow(c) == Grid.GetRow(button) && Grid.GetColumn(c) == Grid.GetColumn(button));
-            var names = beside.SelectMany(Descendants).Select(e => LabelText(e) ?? ImageName(e)).Where(s => !string.IsNullOrEmpty(s));
-            return string.Join(" ", names);
-        }
+        /// <summary>What shares the grid cell of a button with no text, as a tile's picture and label do.</summary>
+        static IEnumerable<Element> Tile(Button button) =>
+            !string.IsNullOrEmpty(button.Text) || !(button.Parent is Grid grid) ? Enumerable.Empty<Element>()
+                : grid.Children.Where(c => c != button && Grid.GetRow(c) == Grid.GetRow(button) && Grid.GetColumn(c) == Grid.GetColumn(button)).SelectMany(Descendants);
+
+        /// <summary>A button with no text is named by its tile.</summary>
+        static string ButtonText(Button button) =>
+            string.IsNullOrEmpty(button.Text)
+                ? string.Join(" ", Tile(button).Select(e => LabelText(e) ?? ImageName(e)).Where(s => !string.IsNullOrEmpty(s)))
+                : button.Text;
 
         static string CellText(Cell cell)
         {
@@ -489,9 +489,7 @@ namespace DrataTo.Phone
             var page = Shown;
             var sb = new StringBuilder();
             sb.AppendLine("== " + (page?.Title ?? "") + " ==");
-            var tiles = Descendants(page).OfType<Button>().Where(b => string.IsNullOrEmpty(b.Text) && b.Parent is Grid)
-                .SelectMany(b => ((Grid)b.Parent).Children.Where(c => c != b && Grid.GetRow(c) == Grid.GetRow(b) && Grid.GetColumn(c) == Grid.GetColumn(b)))
-                .SelectMany(Descendants).ToHashSet();
+            var tiles = Descendants(page).OfType<Button>().SelectMany(Tile).ToHashSet();
             foreach (var e in Descendants(page).Where(Visible).Where(e => !tiles.Contains(e)))
             {
                 switch (e)
@@ -519,12 +517,8 @@ namespace DrataTo.Phone
                     case Switch s:
                         sb.AppendLine("(switch " + (switches.IndexOf(s) + 1) + ") " + (s.IsToggled ? "on" : "off"));
                         break;
-                    case SearchBar bar:
-                        sb.AppendLine("{" + (fields.IndexOf(bar) + 1) + "} " + bar.Placeholder + ": " + bar.Text);
-                        break;
                     case InputView input:
-                        var placeholder = (input as Entry)?.Placeholder ?? (input as Editor)?.Placeholder;
-                        sb.AppendLine("{" + (fields.IndexOf(input) + 1) + "} " + (string.IsNullOrEmpty(placeholder) ? "" : placeholder + ": ") + ((input as Entry)?.Text ?? (input as Editor)?.Text));
+                        sb.AppendLine("{" + (fields.IndexOf(input) + 1) + "} " + (string.IsNullOrEmpty(input.Placeholder) ? "" : input.Placeholder + ": ") + input.Text);
                         break;
                     case ListView list:
                         foreach (var cell in Cells(list))

@@ -191,6 +191,7 @@ namespace DrataTo
 								entry.Thumbnail = App.BACKENDADDR + entry.Thumbnail;
 								// Rows bind only Thumbnail, Name and Scientificname, so the other
 								// text fields are blanked.
+								entry.Name = (!bEnglish && entry.Namemt.ToLower().Trim() != "n.a.") ? entry.Namemt : entry.Name;
 								entry.Photo = "";
 								entry.Namemt = "";
 								entry.Description = "";

@@ -55,6 +55,14 @@ namespace DrataTo.Tests
             Assert.Equal(20, Rows(Shown));
             Tap("Albacore");
             Assert.Contains("Thunnus alalunga", Shown);
+
+            Start();
+            Menu("LANGUAGE");
+            Tap("maltese");
+            Tap("Fittex il-flora", "FITTEX SKOND L-ATTRIBUTI");
+            Assert.DoesNotContain("Sargu", Shown);
+            screen.More();
+            Assert.Contains("| Sargu | Diplodus sargus", Shown);
         }
 
         [Fact]

@@ -26,12 +26,14 @@ namespace DrataTo.Droid
 
             var scaled = Bitmap.CreateScaledBitmap(bitmap, width, height, true);
             // The full-size bitmap is released right after scaling, since only the scaled copy is
-            // compressed.
-            bitmap.Recycle();
+            // compressed; at the same size scaling returns the same bitmap, which is kept.
+            if (scaled != bitmap)
+                bitmap.Recycle();
 
             using (var ms = new MemoryStream())
             {
                 scaled.Compress(Bitmap.CompressFormat.Jpeg, 70, ms);
+                scaled.Recycle();
 
                 return ms.ToArray();
             }

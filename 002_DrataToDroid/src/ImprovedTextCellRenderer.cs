@@ -14,6 +14,10 @@ namespace DrataTo.Droid
     {
         protected override global::Android.Views.View GetCellCore(Cell item, global::Android.Views.View convertView, ViewGroup parent, Context context)
         {
+            // A row view collapsed below has lost its children, so it is not reused for another
+            // cell.
+            if (convertView != null && convertView.Visibility == ViewStates.Gone)
+                convertView = null;
             ViewGroup result = base.GetCellCore(item, convertView, parent, context) as ViewGroup;
 
             var textCell = item as TextCell;

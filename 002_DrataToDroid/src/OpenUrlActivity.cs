@@ -28,7 +28,7 @@ namespace DrataTo.Droid
             if (skipSplashScreen != null && skipSplashScreen == "true")
             {
                 wait = true;
-                this.SetTheme(2131558779);
+                this.SetTheme(Resource.Style.NoTitleTheme);
             }
 
             token = uri.GetQueryParameter("token");

@@ -20,7 +20,7 @@ namespace DrataTo.Droid
             protected override void OnCreate(Bundle bundle)
             {
                 base.OnCreate(bundle);
-                SetContentView(2131427414);
+                SetContentView(Resource.Layout.splash);
 
                 // Sleeping on a pool thread keeps OnCreate from blocking, so the splash layout can
                 // draw before MainActivity starts about one second later.

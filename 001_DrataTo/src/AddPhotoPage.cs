@@ -138,10 +138,6 @@ namespace DrataTo
 
 							});
 						if (file != null) {		
-							// The file is stored before the size check, so a photo rejected as too
-							// small still lets NEXT proceed.
-							record.mediaFile = file;
-
 							Dimensions resoulution=DependencyService.Get<IImageTransform> (DependencyFetchTarget.GlobalInstance).GetJpegDimenstion(file);
 
 							// Either side under 512 is enough to reject, e.g. 800x400 fails.
@@ -151,7 +147,8 @@ namespace DrataTo
 								else
 									await DisplayAlert ("Nota", "Dimensjoni tar-ritratt żgħir wisq ", "OK");
 							}else{
-								
+								// Only a photo that passes the size check is stored for NEXT.
+								record.mediaFile = file;
 							if(Xamarin.Forms.Device.RuntimePlatform == "iOS"){
 
                                     var iFileSystem =DependencyService.Get<IImageTransform>(DependencyFetchTarget.GlobalInstance);

@@ -222,10 +222,9 @@ namespace DrataTo
 						}
 						else
 						{
-							// term is added without encoding, so characters like '&' or '#' would
-							// change the query.
+							// term is escaped, so characters like '&' or '#' stay part of the term.
 							uri = App.BACKENDADDR + "/api/marinesearchbyphylum/" + "?type=" + 0 +
-										   "&term=" + term +
+										   "&term=" + Uri.EscapeDataString(term) +
 										   "&phylymid=" + phylum +
 										   "&page=" + page +
 										   "&pageSize=" + pagesize;
@@ -260,12 +259,12 @@ namespace DrataTo
 						}
 						else
 						{
-							// A non-empty term becomes a path segment before the query, without
-							// encoding; for example, "crab" with Flora gives
+							// A non-empty term becomes an escaped path segment before the query;
+							// for example, "crab" with Flora gives
 							// /api/marinesearch/crab?type=1&order=...
 							if (filter == FloraFaunaFilter.All)
 							{
-								uri = App.BACKENDADDR + "/api/marinesearch/" + term +
+								uri = App.BACKENDADDR + "/api/marinesearch/" + Uri.EscapeDataString(term) +
 											   "?type=" + 0 +
 											   "&order=" + orderID +
 											   "&page=" + page +
@@ -273,7 +272,7 @@ namespace DrataTo
 							}
 							else if (filter == FloraFaunaFilter.Flora)
 							{
-								uri = App.BACKENDADDR + "/api/marinesearch/" + term +
+								uri = App.BACKENDADDR + "/api/marinesearch/" + Uri.EscapeDataString(term) +
 											   "?type=" + 1 +
 											   "&order=" + orderID +
 											   "&page=" + page +
@@ -281,7 +280,7 @@ namespace DrataTo
 							}
 							else
 							{
-								uri = App.BACKENDADDR + "/api/marinesearch/" + term +
+								uri = App.BACKENDADDR + "/api/marinesearch/" + Uri.EscapeDataString(term) +
 											   "?type=" + 2 +
 											   "&order=" + orderID +
 											   "&page=" + page +

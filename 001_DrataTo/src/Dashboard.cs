@@ -222,13 +222,15 @@ namespace DrataTo
 						bPark = false;
 					}
 
-					//check result to see if int or not.
+					//check result to see if int or not; if not, the scanner closes with the error.
 					if (!int.TryParse(text, out entryID) || entryID == -1)
 					{
 						Device.BeginInvokeOnMainThread(async () =>
 						{
+							await Navigation.PopAsync();
 							await DisplayAlert(AppResources.Error, AppResources.FailedRetreiveInformation, "OK");
 						});
+						return;
 					}
 
 					// The scan callback may run off the UI thread, so navigation, alerts and the

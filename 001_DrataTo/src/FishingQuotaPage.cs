@@ -73,9 +73,10 @@ namespace DrataTo
 					return;
 				}
 
-				// Only emptiness is checked here; non-numeric text passes and is turned into 0
-				// below.
-				if (string.IsNullOrEmpty(entryWeightInKg.Text))
+				// Empty or non-numeric weight and heads are refused here; a decimal weight is
+				// rounded to whole kilograms below.
+				double weightInKg;
+				if (!double.TryParse(entryWeightInKg.Text, out weightInKg))
 				{
 					await DisplayAlert(AppResources.Error, AppResources.SpecifyWeightInKg, "OK");
 					entryWeightInKg.Focus();
@@ -83,7 +84,8 @@ namespace DrataTo
 					return;
 				}
 
-				if (string.IsNullOrEmpty(entryHeads.Text))
+				int heads;
+				if (!int.TryParse(entryHeads.Text, out heads))
 				{
 					await DisplayAlert(AppResources.Error, AppResources.SpecifyHeads, "OK");
 					entryHeads.Focus();
@@ -109,12 +111,7 @@ namespace DrataTo
 				EnableControls(false);
 				loadingView.IsRunning = true;
 
-				int heads = 0;
-				int weight = 0;
-				// TryParse sets the out value to 0 on failure, so input such as "12.5" or "abc" is
-				// sent as 0.
-				int.TryParse(entryHeads.Text, out heads);
-				int.TryParse(entryWeightInKg.Text, out weight);
+				int weight = (int)Math.Round(weightInKg, MidpointRounding.AwayFromZero);
 				TO.FishingQuoteLogTO quotaLog = new TO.FishingQuoteLogTO
 				{
 					Email = entryEmail.Text,

@@ -175,7 +175,6 @@ namespace DrataTo
                         });
                         if (file != null)
                         {
-                            mediaFile = file;
                             Dimensions dimensions = imageService.GetJpegDimenstion(file);
                             // Both sides must be at least 512 pixels. For example, 800 by 500 is
                             // rejected because the height is under 512.
@@ -191,6 +190,8 @@ namespace DrataTo
 							}
                             else
                             {
+                                // Only a photo that passes the size check replaces the selected one.
+                                mediaFile = file;
                                 if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
                                 {
                                     var iFileSystem = DependencyService.Get<IImageTransform>();
@@ -257,11 +258,11 @@ namespace DrataTo
                 var base64String = "";
                 // The photo is read fully into memory and sent as a base64 string.
                 using (var memoryStream = new MemoryStream())
+                using (var photoStream = mediaFile.GetStream())
                 {
-                    // The stream must be copied before the media file is disposed, because
-                    // disposing releases the file the stream reads from.
-                    mediaFile.GetStream().CopyTo(memoryStream);
-                    mediaFile.Dispose();
+                    // The media file stays open, so NEXT can read it again after a failed upload
+                    // or submission; it is disposed once the application is submitted.
+                    photoStream.CopyTo(memoryStream);
                     base64String = Convert.ToBase64String(memoryStream.ToArray());
                 }
 
@@ -295,6 +296,7 @@ namespace DrataTo
                         _loadingView.IsRunning = false;
                         if (lastrequest.error == Error.Success)
                         {
+                            mediaFile.Dispose();
                             await DisplayAlert(AppResources.Information,AppResources.LicenseSumitted, "OK");
 
                             ((App)Application.Current).ShowMainPage(PageType.Dashboard, "");

@@ -136,8 +136,9 @@ namespace DrataTo
 
         protected override void OnAppearing()
         {
-            // Each call to OnAppearing adds the handler again, so Page_Appearing can run several
-            // times per appearance. The Init flag keeps the page from being built more than once.
+            // Removing before adding keeps exactly one Page_Appearing handler however often
+            // OnAppearing runs. The Init flag keeps the page from being built more than once.
+            Appearing -= Page_Appearing;
             Appearing += Page_Appearing;
 
             base.OnAppearing();
@@ -288,14 +289,11 @@ namespace DrataTo
                             
                             string[] nodes ;
 
-                            // The name field splits on spaces into first name plus surname. Three
-                            // words give a two-word surname ("A B C" gives Name "A", Surname "B
-                            // C"). A single word makes nodes[1] throw and takes the error path.
+                            // The name field splits on spaces into first name plus surname: every
+                            // word after the first is the surname ("A B C D" gives Name "A",
+                            // Surname "B C D"). A single word has no surname, which throws and
+                            // takes the error path.
                             nodes = strLines[1].Split(' ');
-
-                            int nameSize;
-
-                            nameSize = nodes.Length;
 
                             name = nodes[0];
 
@@ -312,11 +310,11 @@ namespace DrataTo
 
                             float amntDue ;
 
-                            // Parsed with the current culture, so the decimal separator follows
-                            // the device settings.
-                            amntDue = float.Parse(strLines[6]); 
+                            // The QR code writes the amount with a decimal point, so it is
+                            // parsed with the invariant culture whatever the device settings.
+                            amntDue = float.Parse(strLines[6], CultureInfo.InvariantCulture); 
 
-                            profform = new ProfessionalForm { VesselReg = vesselReg, Name = name, Surname = nameSize == 3 ? nodes[1] + " " + nodes[2] : nodes[1], RenewalRefNo = renewalNo, IdCard = idCard, PeriodFrom = pFrom, PeriodTo = pTo, amountDue = amntDue }; 
+                            profform = new ProfessionalForm { VesselReg = vesselReg, Name = name, Surname = strLines[1].Substring(name.Length + 1), RenewalRefNo = renewalNo, IdCard = idCard, PeriodFrom = pFrom, PeriodTo = pTo, amountDue = amntDue }; 
 
                         }
                         catch
@@ -351,7 +349,9 @@ namespace DrataTo
                     };
 
                 
+                    loadingView.IsRunning = true;
                     await Navigation.PushAsync(scanPage);
+                    loadingView.IsRunning = false;
                 }
 
 

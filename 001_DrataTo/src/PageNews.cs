@@ -70,7 +70,7 @@ namespace DrataTo
 			// The description goes through TextToHtml so its line breaks and repeated spaces
 			// survive HTML rendering.
 			html += "<p align=\"justify\">" + TextToHtml(bEnglish ? newsTO.Description : newsTO.DescriptionMT) + "</p>";
-			html += "<html><body>";
+			html += "</body></html>";
 			webs.Html = html;
 			webview.Source = webs;
 			mainGrid.Children.Add(webview, 0, 3);
@@ -188,8 +188,9 @@ namespace DrataTo
 			 {
 				 var items = (sender as ListView).ItemsSource as System.Collections.IList;
 
-				 // An empty list never enters this branch because no item appears.
-				 if (items != null && e.Item == items[items.Count - 1])
+				 // An empty list never enters this branch because no item appears, and a page still
+				 // loading (spinner running) is not asked for again.
+				 if (items != null && e.Item == items[items.Count - 1] && !this.loadingView.IsRunning)
 				 {
 					 this.loadingView.IsRunning = true;
 					 Request request = await new CatalogueServices().GetNews(this.page + 1, this.pagesize);

@@ -198,7 +198,7 @@ namespace DrataTo
                     htmlSrc += "<h4>" + (bEnglish ? "Opening Hours" : "Ħinijiet tal-ftuħ").ToUpper() + "</h4>";
                     htmlSrc += "<p>" + (bEnglish ? park.Openinghours : park.OpeninghoursMT) + "</p>";
 
-                    htmlSrc += "<html><body>";
+                    htmlSrc += "</body></html>";
 
                 htmlSource.Html = htmlSrc;
                 webView.Source = htmlSource;
@@ -254,7 +254,7 @@ namespace DrataTo
     width: 100%;
   }}
   </style>
-  <meta name=\""viewport\"" content=\""width=device-width, initial-scale=1\""/>
+  <meta name=""viewport"" content=""width=device-width, initial-scale=1""/>
   <title></title>
 </head>
 <body>

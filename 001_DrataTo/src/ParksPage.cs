@@ -165,11 +165,11 @@ namespace DrataTo
 
             list.ItemAppearing += async (sender, e) =>
             {
-                // Loads the next page only when the appearing item is the current last element; an
-                // empty source would index -1, so this relies on the handler only firing for
-                // existing rows.
+                // Loads the next page only when the appearing item is the current last element and
+                // nothing else is loading (the spinner is the busy flag); an empty source would
+                // index -1, so this relies on the handler only firing for existing rows.
                 var items = (sender as ListView).ItemsSource as IList;
-                if (items != null && e.Item == items[items.Count - 1])
+                if (items != null && e.Item == items[items.Count - 1] && !loadingView.IsRunning)
                 {
                     loadingView.IsRunning = true;
                     try

@@ -353,7 +353,7 @@ namespace DrataTo
 			if (bFauna)
 			{
 				// The order of this list is the order shown on screen, with fish first and the
-				// rest alphabetical. Eleven stacks sit here, each one an image plus its caption.
+				// rest alphabetical. Twelve stacks sit here, each one an image plus its caption.
 				stk = new StackLayout
 				{
 					Spacing = 10,
@@ -366,6 +366,7 @@ namespace DrataTo
 						stkCtenphora,
 						stkEchinodermata,
 						stkMollusca,
+						stkPlatyheiminthes,
 						stkReptillia,
 						stkSponges,
 						stkTunicata

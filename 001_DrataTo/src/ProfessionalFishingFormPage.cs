@@ -87,9 +87,9 @@ namespace DrataTo
 					entryIdCard.Focus();
 					return;
 				}
-				// The pattern is not anchored, so any text containing one to seven digits followed
-				// by a letter passes, for example "x1234567Mx".
-				if (!Regex.IsMatch(entryIdCard.Text, @"\d{1,7}[a-zA-Z]"))
+				// The whole text must be one to seven digits followed by one letter, for example
+				// "1234567M"; "x1234567Mx" fails.
+				if (!Regex.IsMatch(entryIdCard.Text, @"^\d{1,7}[a-zA-Z]$"))
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.IDCardNotValid, "OK");
 					entryIdCard.Focus();

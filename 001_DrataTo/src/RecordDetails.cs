@@ -73,16 +73,13 @@ namespace DrataTo
 				try{
 
 
-					// With the switch on and GPS switched off, the submit is abandoned; the hint
-					// appears only if location permission was already granted.
+					// With the switch on and GPS switched off, the submit is abandoned with a hint to
+					// switch GPS on.
 					if(switcher.IsToggled && !CrossGeolocator.Current.IsGeolocationEnabled){
-						var checkPermission=await  CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Location);
-						if (  checkPermission==PermissionStatus.Granted){
-							if (bEnglish)
-								await DisplayAlert ("Info", "GPS location is disabled. Please enable GPS in the mobile settings.", "OK");
-							else
-								await DisplayAlert ("Informazzjoni", "Lokazzjoni GPS mitfija. Jekk jogħġbok ixgħel il-GPS mis-settings tal-mobajl","OK");
-						}
+						if (bEnglish)
+							await DisplayAlert ("Info", "GPS location is disabled. Please enable GPS in the mobile settings.", "OK");
+						else
+							await DisplayAlert ("Informazzjoni", "Lokazzjoni GPS mitfija. Jekk jogħġbok ixgħel il-GPS mis-settings tal-mobajl","OK");
 							return;
 					}else
 					if(!switcher.IsToggled){

@@ -162,8 +162,8 @@ namespace DrataTo
             list.ItemAppearing += async (sender, e) =>
             {
                 // Paging is triggered only when the last item in the list appears, matched by
-                // reference.
-                if (((ListView)sender).ItemsSource is IList items && e.Item == items[items.Count - 1])
+                // reference, and no request is running.
+                if (((ListView)sender).ItemsSource is IList items && e.Item == items[items.Count - 1] && !loadingView.IsRunning)
                 {
                     loadingView.IsRunning = true;
 					try
@@ -385,6 +385,8 @@ namespace DrataTo
                 else
                 {
                     await DisplayAlert(AppResources.Error, AppResources.ErrorInternet, "OK");
+                    loadingView.IsRunning = false;
+                    searchbar.IsEnabled = true;
                     return;
                 }
 

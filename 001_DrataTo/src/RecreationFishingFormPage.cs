@@ -86,9 +86,9 @@ using Plugin.Media.Abstractions;
                     return;
                 }
 
-                // The pattern is not anchored, so it passes if any digit run of 1 to 7 followed by
-                // a letter appears anywhere, e.g. "x1234567Mx" matches.
-                if (!Regex.IsMatch(entryIdCard.Text, @"\d{1,7}[a-zA-Z]"))
+                // The whole text must be a digit run of 1 to 7 followed by one letter, e.g.
+                // "1234567M"; "x1234567Mx" fails.
+                if (!Regex.IsMatch(entryIdCard.Text, @"^\d{1,7}[a-zA-Z]$"))
                 {
                     await DisplayAlert(AppResources.Error, AppResources.IDCardNotValid, "OK");
                     entryIdCard.Focus();

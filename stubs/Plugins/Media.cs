@@ -30,11 +30,12 @@ namespace Plugin.Media.Abstractions
 
         public string Path { get; }
 
-        public Stream GetStream() => File.OpenRead(Path);
+        bool disposed;
 
-        public void Dispose()
-        {
-        }
+        /// <summary>Like the device's media file, it gives no stream once disposed.</summary>
+        public Stream GetStream() => disposed ? throw new ObjectDisposedException(nameof(MediaFile)) : File.OpenRead(Path);
+
+        public void Dispose() => disposed = true;
     }
 }
 

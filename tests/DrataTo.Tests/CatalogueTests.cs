@@ -21,7 +21,9 @@ namespace DrataTo.Tests
             Start();
             Menu("LANGUAGE");
             Tap("maltese");
-            Tap("Fittex il-flora", "FITTEX SKOND L-KATEGORIJA", "fauna", "fish");
+            Tap("Fittex il-flora", "FITTEX SKOND L-KATEGORIJA", "fauna");
+            Assert.Contains("(tap image) platyheiminthes", Shown);
+            Tap("fish");
             var list = Shown;
             Assert.Equal(14, Rows(list));
             Assert.Contains(backends.Full.Url + "/images/catalogue/1_thumb.jpg | Ċerna | Epinephelus marginatus", list);
@@ -71,6 +73,8 @@ namespace DrataTo.Tests
             Start(url: "http://127.0.0.1:9");
             Tap("Search flora", "SEARCH BY ATTRIBUTES");
             Assert.Equal("Error: " + AppResources.ErrorInternet, screen.LastAlert);
+            Assert.DoesNotContain("(busy)", Shown);
+            Assert.True(Screen.Descendants(screen.Shown).OfType<SearchBar>().Single().IsEnabled);
         }
 
         [Fact]
@@ -91,9 +95,11 @@ namespace DrataTo.Tests
 
             foreach (var text in new[] { "fish", "999" })
             {
+                var alerts = screen.Alerts.Count;
                 Tap("Scan a QR");
                 screen.Scan(text);
                 Assert.Equal("Error: " + AppResources.FailedRetreiveInformation, screen.LastAlert);
+                Assert.Equal(alerts + 1, screen.Alerts.Count);
                 Assert.IsType<Dashboard>(screen.Shown);
             }
         }
@@ -104,7 +110,14 @@ namespace DrataTo.Tests
             Start();
             Menu("AQUACULTURE");
             Assert.Equal(20, Rows(Shown));
-            screen.More();
+            // The last row scrolls out and back into view while its page is still loading.
+            screen.Run(() =>
+            {
+                var list = Screen.Descendants(screen.Shown).OfType<ListView>().Single();
+                var last = list.TemplatedItems[list.TemplatedItems.Count - 1];
+                ((IListViewController)list).SendCellAppearing(last);
+                ((IListViewController)list).SendCellAppearing(last);
+            });
             Assert.Equal(26, Rows(Shown));
 
             Tap("Marsaxlokk Bay");

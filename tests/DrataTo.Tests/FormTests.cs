@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using DrataTo.Backend;
+using DrataTo.Controls;
 using DrataTo.Enums;
 using DrataTo.Forms;
 using DrataTo.Phone;
@@ -49,6 +51,22 @@ namespace DrataTo.Tests
             screen.Back();
             Tap("PAY");
             Assert.Equal("Error: " + AppResources.LicenseAlreadyPaid, screen.LastAlert);
+
+            // A phone set to a comma decimal separator, and a holder whose surname has three words.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                screen.Back();
+                Tap("Fishing Vessel Licence Renewal");
+                screen.Scan("MFA1|Ann Marie Camilleri Borg|RN-" + Unique() + "|1M|01/01/2027|31/12/2027|150.5");
+                Assert.Contains("Marie Camilleri Borg", Shown);
+                Assert.Contains("150,50 €", Shown);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]
@@ -124,7 +142,12 @@ namespace DrataTo.Tests
             Assert.Contains(AppResources.TakePhotoIDCard, Shown);
             Tap("NEXT");
             CrossMedia.Current.NextPhoto = Photo();
-            Tap("TAKE PHOTO", "NEXT");
+            Tap("TAKE PHOTO");
+            App.BACKENDADDR = "http://127.0.0.1:9";
+            Tap("NEXT");
+            Assert.Equal("Error: Error", screen.LastAlert);
+            App.BACKENDADDR = backends.Full.Url;
+            Tap("NEXT");
             Assert.Contains(AppResources.TakeTransportMaltaRegistion, Shown);
             Tap("NEXT");
             CrossMedia.Current.NextPhoto = Photo();
@@ -173,17 +196,22 @@ namespace DrataTo.Tests
             var expected = new[]
             {
                 AppResources.Emailaddressnotvalid, AppResources.Emaildoesnotmatch, AppResources.SpecifyWeightInKg,
-                AppResources.SpecifyHeads, AppResources.VesselRegNotValid, AppResources.SelectSpecies, AppResources.FishingQuotaSubmitted
+                AppResources.SpecifyWeightInKg, AppResources.SpecifyHeads, AppResources.VesselRegNotValid, AppResources.SelectSpecies, AppResources.FishingQuotaSubmitted
             };
             var steps = new Action[]
             {
-                () => screen.Type(2, "q@example.com"), () => screen.Type(3, "q@example.com"), () => screen.Type(4, "12"),
+                () => screen.Type(2, "q@example.com"), () => screen.Type(3, "q@example.com"), () => screen.Type(4, "abc"), () => screen.Type(4, "12.5"),
                 () => screen.Type(5, "3"), () => screen.Type(1, vessel), () => screen.Pick(1, 2)
             };
             for (int round = 0; round < 2; round++)
             {
                 Tap("Fishing authorisations", "Fishing Quota Log");
+                // The date's binding context is set twice while the date is still empty.
+                var date = Screen.Descendants(screen.Shown).OfType<CustomDatePicker>().Single();
+                date.BindingContext = 1;
+                date.BindingContext = 2;
                 screen.Type(6, "12/12/2026");
+                Assert.Equal("d", date.Format);
                 for (int i = 0; i < expected.Length; i++)
                 {
                     Tap("SUBMIT");
@@ -195,7 +223,7 @@ namespace DrataTo.Tests
                     break;
                 Assert.IsType<Dashboard>(screen.Shown);
                 var log = Store.QuotaLogs.Single(q => q.Vessel == vessel);
-                Assert.Equal((2, 12, 3, new DateTime(2026, 12, 12)), (log.Species, log.Weighinkgs, log.Heads, log.ReportDate));
+                Assert.Equal((2, 13, 3, new DateTime(2026, 12, 12)), (log.Species, log.Weighinkgs, log.Heads, log.ReportDate));
             }
         }
 

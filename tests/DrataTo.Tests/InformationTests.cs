@@ -58,7 +58,6 @@ namespace DrataTo.Tests
             screen.Type(3, "Bram");
 
             CrossGeolocator.Current.IsGeolocationEnabled = false;
-            CrossPermissions.Current.Asked.Add(Permission.Location);
             Tap("ISSOTTOMETTI DESKRIZZJONI BL-IMEJL");
             Assert.StartsWith("Informazzjoni: Lokazzjoni GPS mitfija", screen.LastAlert);
             Assert.Empty(Mail.Sent);
@@ -175,7 +174,7 @@ namespace DrataTo.Tests
             Assert.Equal("https://fish.example/a", screen.Platform.Opened.Single().ToString());
             Assert.True(Navigate("tel:21234567"));
             Assert.Equal("21234567", CrossMessaging.Current.PhoneDialer.Dialled.Single());
-            Assert.True(Navigate("mail:unit@agency.example"));
+            Assert.True(Navigate("mailto:unit@agency.example"));
             Assert.Equal("unit@agency.example", Mail.Sent.Single().To);
             Assert.False(Navigate("file:///android_asset/park.html"));
         }

@@ -70,9 +70,10 @@ namespace DrataTo.Controls
             }
             else
             {
-                // Keeps the current Format only when it is not already the prompt; a second empty
-                // call would save the prompt text as the format.
-                _format = Format;
+                // Keeps the current Format only when it is not already the prompt, so a second
+                // empty call does not save the prompt text as the format.
+                if (Format != AppResources.SelectDate)
+                    _format = Format;
                 Format = AppResources.SelectDate;
             }
         }

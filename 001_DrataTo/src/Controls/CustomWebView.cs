@@ -31,11 +31,11 @@ namespace DrataTo.Controls
                         number = number.Remove(0, 4);
                         CrossMessaging.Current.PhoneDialer.MakePhoneCall(number, null);
                     }
-                    else if (e.Url.Contains("mail:"))
+                    else if (e.Url.Contains("mailto:"))
                     {
                         e.Cancel = true;
-                        // Drops the first five characters, the length of "mail:".
-                        number = number.Remove(0, 5);
+                        // Drops the first seven characters, the length of "mailto:".
+                        number = number.Remove(0, 7);
                         CrossMessaging.Current.EmailMessenger.SendEmail(number, "", "");
                     }
                 }

@@ -190,9 +190,9 @@ namespace DrataTo.Forms
 
             if (s.EndsWith("00"))
             {
-                // The cast truncates, so a value such as 24.999 that formats as "25.00" shows as
-                // "24".
-                return ((int)myNumber).ToString();
+                // Rounded like the format, so a value such as 24.999 that formats as "25.00"
+                // shows as "25".
+                return ((int)Math.Round(myNumber)).ToString();
             }
             else
             {

@@ -5,6 +5,7 @@ using ModernHttpClient;
 using Newtonsoft.Json;
 using DrataTo.TO;
 using System.Text;
+using System.Net;
 
 namespace DrataTo.Services
 {
@@ -109,11 +110,11 @@ namespace DrataTo.Services
                     var response = await client.GetAsync(uri);
                     // Exact status codes are checked here, unlike the IsSuccessStatusCode test
                     // used elsewhere.
-                    if ((int)response.StatusCode == 200)
+                    if (response.StatusCode == HttpStatusCode.OK)
                     {
                         request.error = Error.Success;
                     }
-                    else if ((int)response.StatusCode == 404)
+                    else if (response.StatusCode == HttpStatusCode.NotFound)
                     {
                         request.error = Error.NotFound;
                     }
@@ -351,7 +352,7 @@ namespace DrataTo.Services
                     }
                     // 409 is kept apart from other failures so the caller can tell an existing
                     // licence or registration from a general error.
-                    if ((int)response.StatusCode == 409)
+                    if (response.StatusCode == HttpStatusCode.Conflict)
                     {
                         request.error = Error.InUse;
                     }
@@ -392,7 +393,7 @@ namespace DrataTo.Services
                         request.error = Error.Success;
                         return request;
                     }
-                    if ((int)response.StatusCode == 409)
+                    if (response.StatusCode == HttpStatusCode.Conflict)
                     {
                         request.error = Error.InUse;
                     }
@@ -439,7 +440,7 @@ namespace DrataTo.Services
                         return request;
                     }
                     // Reached only on a non-success status; a success has already returned above.
-                    if ((int)response.StatusCode == 409)
+                    if (response.StatusCode == HttpStatusCode.Conflict)
                     {
                         request.error = Error.InUse;
                     }

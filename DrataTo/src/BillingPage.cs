@@ -42,7 +42,7 @@ namespace DrataTo
 				// after the error alert.
 				EnableControls(true); 
 				loadingView.IsRunning = false;
-				if (request.error == 0)
+				if (request.error == Error.Success)
 				{
 					ResponsePayOrderTO  payorder = (ResponsePayOrderTO)request.payload; 
 					await Navigation.PushAsync(new PaymentGatewayPage(FormType.RecreationalFishingLicense, payorder.url,  this.token,  -1));
@@ -181,7 +181,7 @@ namespace DrataTo
 			EnableControls(true);
 			loadingView.IsRunning = false;
 
-			if (request.error == 0)
+			if (request.error == Error.Success)
 			{
 				MarineRecreationalLicenseTO license = (MarineRecreationalLicenseTO)request.payload;
 

@@ -246,10 +246,10 @@ namespace DrataTo
                         
                     }else
                     {
-                        // If the status request fails, state 7 is used so the page still shows the
-                        // failure view.
+                        // If the status request fails, the Error state is used so the page still
+                        // shows the failure view.
                         paymentStatus = new DrataTo.TO.PaymentStatusTO();
-                        paymentStatus.status = 7;
+                        paymentStatus.status = (int)PaymentState.Error;
                     }
 
                     ShowCompletePage((PaymentState)paymentStatus.status, dicParams["ProviderRef"]);

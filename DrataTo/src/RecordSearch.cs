@@ -134,7 +134,7 @@ namespace DrataTo
 					var request = await new CatalogueServices().GetEntry(((e.Item as EntryTO).Id));
 
 
-					if (request.error == 0)
+					if (request.error == Error.Success)
 					{
                         await Navigation.PushAsync(new MarineDetailPage(((EntryTO)request.payload),false));
 					}
@@ -180,7 +180,7 @@ namespace DrataTo
 							request = await new CatalogueServices().GetSearch(FloraFaunaFilter.All, bFilterByPhylum, -1, GetOrderID(), searchbar.Text, page+1, pagesize);
                         }
 
-						if (request.error == 0)
+						if (request.error == Error.Success)
 						{
                             var res = ((List<EntryTO>)request.payload);
 
@@ -312,7 +312,7 @@ namespace DrataTo
             // The list is cleared only after the request completes, so the old rows stay visible
             // while it loads.
             lstEntry.Clear();
-			if (request.error == 0)
+			if (request.error == Error.Success)
 			{
 				foreach (var entry in ((List<EntryTO>)request.payload))
 				{
@@ -362,7 +362,7 @@ namespace DrataTo
             try
             {
                 var request = await new CatalogueServices().GetOrders(FloraFaunaFilter.All);
-                if (request.error == 0)
+                if (request.error == Error.Success)
                 {
                     var res = ((List<OrderTO>)(request.payload));
                     lstOrders.AddRange(res);
@@ -404,7 +404,7 @@ namespace DrataTo
                 lstEntry.Clear();
 
 
-                if (request.error == 0)
+                if (request.error == Error.Success)
 				{
                     foreach (var entry in ((List<EntryTO>)request.payload))
 					{

@@ -156,13 +156,13 @@ namespace DrataTo
 
                 Init = true;
 
-			    // Id picks the target in the tap handler: 0 recreational, 10 commercial, 13 quota
-			    // log. Any other Id, here 1, starts the QR scan.
+			    // Id picks the target in the tap handler; any other Id, here the vessel renewal,
+			    // starts the QR scan.
 			    forms = new List<FormTO> {
-					new FormTO { Name = bEnglish ? "Fishing Vessel Licence Renewal" : "Tiġdid tal-Liċenzja tal-Bastiment tas-Sajd", Id = 1},
-					new FormTO { Name = bEnglish ? "Fishing Commercial Authorisation" : "Awtorizzazzjoni Kummerċjali tas-Sajd", Id = 10 },
-					new FormTO { Name = bEnglish ? "Fishing Recreational Authorisation" : "Awtorizzazzjoni Rikreazzjonali tas-Sajd", Id = 0 },
-					new FormTO { Name = bEnglish ? "Fishing Quota Log" : "Fishing Quota Log", Id = 13 }
+					new FormTO { Name = bEnglish ? "Fishing Vessel Licence Renewal" : "Tiġdid tal-Liċenzja tal-Bastiment tas-Sajd", Id = (int)Enums.FormType.VesselRenewalLicense},
+					new FormTO { Name = bEnglish ? "Fishing Commercial Authorisation" : "Awtorizzazzjoni Kummerċjali tas-Sajd", Id = (int)Enums.FormType.ProfessionallLicense },
+					new FormTO { Name = bEnglish ? "Fishing Recreational Authorisation" : "Awtorizzazzjoni Rikreazzjonali tas-Sajd", Id = (int)Enums.FormType.RecreationalFishingLicense },
+					new FormTO { Name = bEnglish ? "Fishing Quota Log" : "Fishing Quota Log", Id = (int)Enums.FormType.FishingQuotaLog }
 				};
 
 		 	    InitForm();
@@ -230,15 +230,15 @@ namespace DrataTo
 
             list.ItemTapped += async (sender, e) =>
             {
-                if (((FormTO)e.Item).Id == 0)
+                if (((FormTO)e.Item).Id == (int)Enums.FormType.RecreationalFishingLicense)
                 {
                     await Navigation.PushAsync(new RecreationalListPage());
                 }
-                else if (((FormTO)e.Item).Id == 10)
+                else if (((FormTO)e.Item).Id == (int)Enums.FormType.ProfessionallLicense)
                 {
                     await Navigation.PushAsync(new ProfessionalListPage());
                 }
-                else if (((FormTO)e.Item).Id == 13)
+                else if (((FormTO)e.Item).Id == (int)Enums.FormType.FishingQuotaLog)
                 {
                     await Navigation.PushAsync(new FishingQuotaPage());
                     return;

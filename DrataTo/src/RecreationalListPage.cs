@@ -68,15 +68,14 @@ namespace DrataTo
 				// Both window bounds are inclusive and compared against local device time, so on
 				// the exact From or To instant the form is still offered.
 				DateTime dt = DateTime.Now;
-				// Each Id is cast to FormType when the row is tapped, so 0, 11 and 12 must stay in
-				// step with that enum.
+				// Each Id is cast back to FormType when the row is tapped.
 				forms = new List<FormTO>();
 				if (dt >= c.From && dt <= c.To)
-					forms.Add(new FormTO { Name = bEnglish ? "BFT Authorisation" : "Awtorizzazzjoni għat-Tonn", Id = 0 });
+					forms.Add(new FormTO { Name = bEnglish ? "BFT Authorisation" : "Awtorizzazzjoni għat-Tonn", Id = (int)FormType.RecreationalFishingLicense });
 				if (dt >= c.AlongiRecFrom && dt <= c.AlongiRecTo)
-					forms.Add(new FormTO { Name = bEnglish ? "Albacore Authorisation" : "Awtorizzazzjoni għall-Alongi", Id = 11 });
+					forms.Add(new FormTO { Name = bEnglish ? "Albacore Authorisation" : "Awtorizzazzjoni għall-Alongi", Id = (int)FormType.RecreationalAlongiFishingLicense });
 				if (dt >= c.LampukiRecFrom && dt <= c.LampukiRecTo)
-					forms.Add(new FormTO { Name = bEnglish ? "Dolphinfish Authorisation" : "Awtorizzazzjoni għall-Lampuki", Id = 12 });
+					forms.Add(new FormTO { Name = bEnglish ? "Dolphinfish Authorisation" : "Awtorizzazzjoni għall-Lampuki", Id = (int)FormType.RecreationalLampukiFishingLicense });
 				// If no window is open, or the request fails, the same centred notice replaces the
 				// list, so the user never sees an empty list.
 				if (forms.Count > 0)

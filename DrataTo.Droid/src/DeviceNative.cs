@@ -1,3 +1,4 @@
+using Android.OS;
 using DrataTo;
 using DrataTo.Droid;
 using Xamarin.Forms;
@@ -11,8 +12,8 @@ namespace DrataTo.Droid
 
         public bool IsGovThemeSupported()
         {
-            // API level 21 or higher reports support; anything older does not.
-            if ((int)VERSION.SdkInt >= 21) // Android 5.0
+            // Lollipop (API level 21) or higher reports support; anything older does not.
+            if (VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 return true;
             return false;
         }

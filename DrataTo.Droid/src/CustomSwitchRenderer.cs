@@ -25,18 +25,18 @@ namespace DrataTo.Droid
             // Unhooking the old element stops a replaced element from still driving this control.
             if (e.OldElement != null)
             {
-                ((Xamarin.Forms.Switch)e.OldElement).Toggled -= OnElementToggled;
+                e.OldElement.Toggled -= OnElementToggled;
             }
 
             if (e.NewElement != null)
             {
-                ((Xamarin.Forms.Switch)e.NewElement).Toggled += OnElementToggled;
+                e.NewElement.Toggled += OnElementToggled;
                 Control.TextOn = e.NewElement.TextOn;
                 Control.TextOff = e.NewElement.TextOff;
 
                 // Copies the element's state to the native switch; from here the two handlers keep
                 // both sides in step.
-                Control.Checked = ((Xamarin.Forms.Switch)e.NewElement).IsToggled;
+                Control.Checked = e.NewElement.IsToggled;
             }
         }
 
@@ -47,18 +47,18 @@ namespace DrataTo.Droid
                 // Both subscriptions are removed so neither the control nor the element keeps a
                 // handler pointing back into this renderer.
                 Control.CheckedChange -= OnControlValueChanged;
-                ((Xamarin.Forms.Switch)Element).Toggled -= OnElementToggled;
+                Element.Toggled -= OnElementToggled;
             }
 
             base.Dispose(disposing);
         }
         private void OnElementToggled(object sender, ToggledEventArgs e)
         {
-            Control.Checked = ((Xamarin.Forms.Switch)Element).IsToggled;
+            Control.Checked = Element.IsToggled;
         }
         private void OnControlValueChanged(object sender, EventArgs e)
         {
-            ((Xamarin.Forms.Switch)Element).IsToggled = Control.Checked;
+            Element.IsToggled = Control.Checked;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace DrataTo
             master = m;
 
             Title = App.Title;
-            Icon = (FileImageSource)"slideout.png";
+            Icon = "slideout.png";
 
             TableSection tableSection;
 

@@ -120,13 +120,13 @@ namespace DrataTo
 				if (formType == Enums.FormType.LampukiFishingLicense && pickerRendererSecondary.SelectedIndex == 0)
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.SelectDistrict, "OK");
-					((VisualElement)pickerRendererSecondary).Focus();
+					pickerRendererSecondary.Focus();
 					return;
 				}
 				if (formType == Enums.FormType.LampukiFishingLicense && pickerRendererPrimary.SelectedIndex == 0)
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.SelectDistrict, "OK");
-					((VisualElement)pickerRendererPrimary).Focus();
+					pickerRendererPrimary.Focus();
 					return;
 				}
 				// Both pickers pass the checks above with non-zero indices, so equality here means
@@ -134,7 +134,7 @@ namespace DrataTo
 				if (formType == Enums.FormType.LampukiFishingLicense && pickerRendererPrimary.SelectedIndex == pickerRendererSecondary.SelectedIndex)
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.DifferentDistrict, "OK");
-					((VisualElement)pickerRendererPrimary).Focus();
+					pickerRendererPrimary.Focus();
 					return;
 				}
 

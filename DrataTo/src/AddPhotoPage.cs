@@ -111,7 +111,7 @@ namespace DrataTo
 							await DisplayAlert ("Żball", "Naqset milli tieħu ritratt", "OK");
 				
 
-				} catch(Exception eSucc ) {
+				} catch(Exception ex ) {
 					if (bEnglish)
 						await DisplayAlert ("Alert", "Failed to take photo", "OK");
 					else
@@ -151,7 +151,7 @@ namespace DrataTo
 								record.mediaFile = file;
 							if(Xamarin.Forms.Device.RuntimePlatform == "iOS"){
 
-                                    var iFileSystem =DependencyService.Get<IImageTransform>(DependencyFetchTarget.GlobalInstance);
+                                    var imageService =DependencyService.Get<IImageTransform>(DependencyFetchTarget.GlobalInstance);
 
                                     // On iOS the preview is a 400x400 JPEG resized in memory
                                     // rather than the file path; the lambda reads the file again
@@ -159,7 +159,7 @@ namespace DrataTo
                                     iOSImg.Source = ImageSource.FromStream(()=>
                                     {
 
-										return new System.IO.MemoryStream(iFileSystem.ResizeJpeg(file,400,400));
+										return new System.IO.MemoryStream(imageService.ResizeJpeg(file,400,400));
                                         });
                                     
 							}else

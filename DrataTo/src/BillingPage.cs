@@ -76,7 +76,7 @@ namespace DrataTo
 
 			};
 			 
-			var label = new Grid
+			var header = new Grid
 			{
 				RowDefinitions =
 				{
@@ -90,16 +90,16 @@ namespace DrataTo
 					new ColumnDefinition { Width = new GridLength (1, GridUnitType.Star) }
 				},
 			};
-			label.Children.Add(new CustomLabel { Text = AppResources.RecreationalAuthorization , FontSize = App.HeadingSize, TextColor = Color.White}, 1,1);
-			label.BackgroundColor = App.headerColor;
+			header.Children.Add(new CustomLabel { Text = AppResources.RecreationalAuthorization , FontSize = App.HeadingSize, TextColor = Color.White}, 1,1);
+			header.BackgroundColor = App.headerColor;
 
 
-			StackLayout contentArea1 = new StackLayout
+			StackLayout pageLayout = new StackLayout
 			{
 				Children =
 				{
 
-				label,
+				header,
 				contentArea
 
 				}
@@ -115,7 +115,7 @@ namespace DrataTo
 
 			ScrollView scrollView = new ScrollView()
 			{
-				 Content = contentArea1
+				 Content = pageLayout
 			};
 	 
 

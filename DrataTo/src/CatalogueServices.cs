@@ -32,11 +32,11 @@ namespace DrataTo
 
 					if (response.IsSuccessStatusCode)
 					{
-						var stuff = await response.Content.ReadAsStringAsync();
+						var responsestr = await response.Content.ReadAsStringAsync();
 
 						// Deserialising inside the try means malformed JSON is reported as
 						// CommError, not Failed.
-						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<ParkTO>(stuff);
+						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<ParkTO>(responsestr);
 						request.error = Error.Success;
 				        return request;
 					}
@@ -78,9 +78,9 @@ namespace DrataTo
 
 					if (response.IsSuccessStatusCode)
 					{
-						string stuff = await response.Content.ReadAsStringAsync();
+						string responsestr = await response.Content.ReadAsStringAsync();
 
-						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ParkTO>>(stuff);
+						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<ParkTO>>(responsestr);
 						request.error = Error.Success;
 				        return request;
 					}
@@ -124,11 +124,11 @@ namespace DrataTo
 
 					if (response.IsSuccessStatusCode)
 					{
-						string stuff = await response.Content.ReadAsStringAsync();
+						string responsestr = await response.Content.ReadAsStringAsync();
 
 						// A single ParkTO is deserialised here, even though the name suggests a
 						// list.
-						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<ParkTO>(stuff);
+						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<ParkTO>(responsestr);
 						request.error = Error.Success;
 				        return request;
 					}
@@ -167,9 +167,9 @@ namespace DrataTo
 
 					if (response.IsSuccessStatusCode)
 					{
-						string stuff = await response.Content.ReadAsStringAsync();
+						string responsestr = await response.Content.ReadAsStringAsync();
 
-						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NewsTO>>(stuff);
+						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NewsTO>>(responsestr);
 						request.error = Error.Success;
 				        return request;
 					}
@@ -294,9 +294,9 @@ namespace DrataTo
 
 					if (response.IsSuccessStatusCode)
 					{
-						string stuff = await response.Content.ReadAsStringAsync();
+						string responsestr = await response.Content.ReadAsStringAsync();
 
-                        request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<EntryTO>>(stuff);
+                        request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<EntryTO>>(responsestr);
 						request.error = Error.Success;
 				        return request;
 					}
@@ -336,9 +336,9 @@ namespace DrataTo
 
                     if (response.IsSuccessStatusCode)
                     {
-                        string stuff = await response.Content.ReadAsStringAsync();
+                        string responsestr = await response.Content.ReadAsStringAsync();
 
-                        request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<OrderTO>>(stuff);
+                        request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<List<OrderTO>>(responsestr);
                         request.error = Error.Success;
                         return request;
                     }
@@ -376,9 +376,9 @@ namespace DrataTo
 
 					if (response.IsSuccessStatusCode)
 					{
-						string stuff = await response.Content.ReadAsStringAsync();
+						string responsestr = await response.Content.ReadAsStringAsync();
 
-						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<EntryTO>(stuff);
+						request.payload = Newtonsoft.Json.JsonConvert.DeserializeObject<EntryTO>(responsestr);
 						request.error = Error.Success;
 				        return request;
 					}

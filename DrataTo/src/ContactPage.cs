@@ -99,7 +99,7 @@ namespace DrataTo
             };
 
            // iOS gets 30 units of top padding against 20 elsewhere.
-           StackLayout abc = new StackLayout
+           StackLayout contentLayout = new StackLayout
            {
                 Padding = new Thickness(15, IsIOS() ? 30 : 20, 15, 0),
                Spacing =20,
@@ -111,7 +111,7 @@ namespace DrataTo
             {
                 Content = new StackLayout
                 {
-                    Children = { grid, abc }
+                    Children = { grid, contentLayout }
                 }
             };
         }

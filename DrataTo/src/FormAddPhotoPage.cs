@@ -47,7 +47,8 @@ namespace DrataTo
                 HorizontalOptions = LayoutOptions.Center,
                 IsRunning = false
             };
-            // Used in the pick handler to read the JPEG size of a chosen photo.
+            // Used in the pick handler to read the JPEG size of a chosen photo and, on iOS, to
+            // resize it for the preview.
             var imageService = DependencyService.Get<IImageTransform>();
 
             Title = AppResources.AddPhoto;
@@ -194,13 +195,12 @@ namespace DrataTo
                                 mediaFile = file;
                                 if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
                                 {
-                                    var iFileSystem = DependencyService.Get<IImageTransform>();
                                     // The factory runs whenever the image asks for its stream, so
                                     // the resize to 400 by 400 happens at display time and each
                                     // call returns a new stream.
                                     iOSImg.Source = ImageSource.FromStream(() =>
                                     {
-                                        var resizedBytes = iFileSystem.ResizeJpeg(file, 400, 400);
+                                        var resizedBytes = imageService.ResizeJpeg(file, 400, 400);
                                         return new MemoryStream(resizedBytes);
                                     });
                                 }

@@ -26,7 +26,7 @@ namespace DrataTo
                 BitmapOptimizations = true,
             };
 
-            var img1 = new Image
+            var iOSImg = new Image
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
@@ -40,12 +40,12 @@ namespace DrataTo
             if (fullqualified)
             {
                 img.Source = ImageSource.FromUri(new Uri(entry.Photo));
-                img1.Source = ImageSource.FromUri(new Uri(entry.Photo));
+                iOSImg.Source = ImageSource.FromUri(new Uri(entry.Photo));
             }
             else
             {
                 img.Source = ImageSource.FromUri(new Uri(App.BACKENDADDR + entry.Photo));
-                img1.Source = ImageSource.FromUri(new Uri(App.BACKENDADDR + entry.Photo));
+                iOSImg.Source = ImageSource.FromUri(new Uri(App.BACKENDADDR + entry.Photo));
 
             }
 
@@ -57,7 +57,7 @@ namespace DrataTo
             // sources set above, but only one is ever added to the layout.
             if (Device.RuntimePlatform == Device.iOS)
             {
-                descriptionstack.Children.Add(img1);
+                descriptionstack.Children.Add(iOSImg);
             }
             else
             {

@@ -51,7 +51,7 @@ namespace DrataTo
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 
-			var webs = new HtmlWebViewSource();
+			var htmlSource = new HtmlWebViewSource();
 
 			// Styles differ only by font family; text colour and size come from App so the web
 			// page matches the native labels.
@@ -71,8 +71,8 @@ namespace DrataTo
 			// survive HTML rendering.
 			html += "<p align=\"justify\">" + TextToHtml(bEnglish ? newsTO.Description : newsTO.DescriptionMT) + "</p>";
 			html += "</body></html>";
-			webs.Html = html;
-			webview.Source = webs;
+			htmlSource.Html = html;
+			webview.Source = htmlSource;
 			mainGrid.Children.Add(webview, 0, 3);
 			Grid.SetColumnSpan(webview, 2);
 

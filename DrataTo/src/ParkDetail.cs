@@ -51,7 +51,7 @@ namespace DrataTo
 
                 map.Pins.Add(pin);
 
-                var image = new CachedImage()
+                var photo = new CachedImage()
                 {
                     WidthRequest = 300,
                     HeightRequest = 300,
@@ -63,7 +63,7 @@ namespace DrataTo
                     BitmapOptimizations = true,
                 };
 
-                Image image2 = new Image()
+                Image iOSPhoto = new Image()
                 {
                     WidthRequest = 300,
                     HeightRequest = 300,
@@ -74,17 +74,17 @@ namespace DrataTo
                 {
                     // new Uri throws on a relative or empty Photo, so a caller that passes true
                     // must supply an absolute address.
-                    image.Source = ImageSource.FromUri(new Uri(park.Photo));
-                    image2.Source = ImageSource.FromUri(new Uri(park.Photo));
+                    photo.Source = ImageSource.FromUri(new Uri(park.Photo));
+                    iOSPhoto.Source = ImageSource.FromUri(new Uri(park.Photo));
                 }
                 else
                 {
-                    image.Source = ImageSource.FromUri(new Uri(App.BACKENDADDR + park.Photo));
-                                        image2.Source = ImageSource.FromUri(new Uri(App.BACKENDADDR + park.Photo));
+                    photo.Source = ImageSource.FromUri(new Uri(App.BACKENDADDR + park.Photo));
+                                        iOSPhoto.Source = ImageSource.FromUri(new Uri(App.BACKENDADDR + park.Photo));
 
                 }
 
-                CachedImage image3 = new CachedImage()
+                CachedImage parkImage = new CachedImage()
                 {
 
                     WidthRequest = 300,
@@ -99,15 +99,15 @@ namespace DrataTo
 
 
 
-                Image image4 = new Image()
+                Image iOSParkImage = new Image()
                 {
                     WidthRequest = 300,
                     HeightRequest = 300,
                     Aspect = Aspect.AspectFill
                 };
 
-                // Left empty when the park has no image; image3 is then never added to the layout,
-                // though image4 still receives the same source.
+                // Left empty when the park has no image; parkImage is then never added to the
+                // layout, though iOSParkImage still receives the same source.
                 string parkUrl = "";
                 if (!string.IsNullOrEmpty(park.ParkImage))
                 {
@@ -122,8 +122,8 @@ namespace DrataTo
                     }
                 }
 
-                image3.Source = parkUrl;
-                image4.Source = parkUrl;
+                parkImage.Source = parkUrl;
+                iOSParkImage.Source = parkUrl;
 
                 var tapGestureRecognizer = new TapGestureRecognizer();
                 tapGestureRecognizer.NumberOfTapsRequired = 1;
@@ -134,8 +134,8 @@ namespace DrataTo
                     var newpage = new ParkMapPage(parkUrl);
                     await Navigation.PushAsync((newpage));
                 };
-                image3.GestureRecognizers.Add(tapGestureRecognizer);
-                image4.GestureRecognizers.Add(tapGestureRecognizer);
+                parkImage.GestureRecognizers.Add(tapGestureRecognizer);
+                iOSParkImage.GestureRecognizers.Add(tapGestureRecognizer);
 
                 var layoutdetail = new StackLayout()
                 {
@@ -149,11 +149,11 @@ namespace DrataTo
                 // same photo URL.
                 if ("iOS" == Device.RuntimePlatform)
                 {
-                    layoutdetail.Children.Add(image2);
+                    layoutdetail.Children.Add(iOSPhoto);
 
                 }
                 else {
-                    layoutdetail.Children.Add(image);
+                    layoutdetail.Children.Add(photo);
 
                 }
 
@@ -207,18 +207,18 @@ namespace DrataTo
                 // the scrolling; longer text is cut off at 3000 units.
                 webView.HeightRequest = 3000;
 
-                var layoutdetail2 = new StackLayout  {Padding = new Thickness(5, 10, 5, 0) };
+                var webLayout = new StackLayout  {Padding = new Thickness(5, 10, 5, 0) };
 
-                layoutdetail2.Children.Add(webView);
+                webLayout.Children.Add(webView);
 
                 // The park image goes after the main photo and before the text, and only when one
                 // exists.
                 if (!string.IsNullOrEmpty(park.ParkImage))
                 {
-                    layoutdetail.Children.Add(image3);
+                    layoutdetail.Children.Add(parkImage);
                 }
 
-                layoutdetail.Children.Add(layoutdetail2);
+                layoutdetail.Children.Add(webLayout);
 
 
                 ScrollView scrollview = new ScrollView

@@ -24,8 +24,8 @@ namespace DrataTo
 		ActivityIndicator loadingView;
 		AbsoluteLayout overlay;
 
-		DrataTo.Controls.CustomPicker pickerRendererPrimary;
-		DrataTo.Controls.CustomPicker pickerRendererSecondary;
+		DrataTo.Controls.CustomPicker pickerPrimaryDistrict;
+		DrataTo.Controls.CustomPicker pickerSecondaryDistrict;
 
 		public ProfessionalFishingFormPage(Enums.FormType formType)
 		{
@@ -53,13 +53,13 @@ namespace DrataTo
 			list.Add ("Valletta");
 			list.Add ("Ġnejna");
 
-			pickerRendererPrimary = new Controls.CustomPicker ();
-			pickerRendererPrimary.ItemsSource = list;
-			pickerRendererPrimary.SelectedIndex = 0;
+			pickerPrimaryDistrict = new Controls.CustomPicker ();
+			pickerPrimaryDistrict.ItemsSource = list;
+			pickerPrimaryDistrict.SelectedIndex = 0;
 
-			pickerRendererSecondary = new Controls.CustomPicker ();
-			pickerRendererSecondary.ItemsSource = list;
-			pickerRendererSecondary.SelectedIndex = 0;
+			pickerSecondaryDistrict = new Controls.CustomPicker ();
+			pickerSecondaryDistrict.ItemsSource = list;
+			pickerSecondaryDistrict.SelectedIndex = 0;
 			
 			btnSubmit = new CustomButton { Text = AppResources.Submit.ToUpper() };
 			btnCancel = new CustomButton { Text = AppResources.Cancel.ToUpper() };
@@ -117,24 +117,24 @@ namespace DrataTo
 
 				// These picker checks apply only to the dolphin fish form. For other types the
 				// pickers stay at index 0 and that 0 is still sent.
-				if (formType == Enums.FormType.LampukiFishingLicense && pickerRendererSecondary.SelectedIndex == 0)
+				if (formType == Enums.FormType.LampukiFishingLicense && pickerSecondaryDistrict.SelectedIndex == 0)
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.SelectDistrict, "OK");
-					pickerRendererSecondary.Focus();
+					pickerSecondaryDistrict.Focus();
 					return;
 				}
-				if (formType == Enums.FormType.LampukiFishingLicense && pickerRendererPrimary.SelectedIndex == 0)
+				if (formType == Enums.FormType.LampukiFishingLicense && pickerPrimaryDistrict.SelectedIndex == 0)
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.SelectDistrict, "OK");
-					pickerRendererPrimary.Focus();
+					pickerPrimaryDistrict.Focus();
 					return;
 				}
 				// Both pickers pass the checks above with non-zero indices, so equality here means
 				// the same district was chosen twice.
-				if (formType == Enums.FormType.LampukiFishingLicense && pickerRendererPrimary.SelectedIndex == pickerRendererSecondary.SelectedIndex)
+				if (formType == Enums.FormType.LampukiFishingLicense && pickerPrimaryDistrict.SelectedIndex == pickerSecondaryDistrict.SelectedIndex)
 				{
 					await this.DisplayAlert(AppResources.Error, AppResources.DifferentDistrict, "OK");
-					pickerRendererPrimary.Focus();
+					pickerPrimaryDistrict.Focus();
 					return;
 				}
 
@@ -190,8 +190,8 @@ namespace DrataTo
 					Vesseltype = (int)vesselType,
 					Type = (int)formType,
 					VesselReg = entryVesselReg.Text,
-					PrimaryDistrict = pickerRendererPrimary.SelectedIndex,
-					SecondaryDistrict = pickerRendererSecondary.SelectedIndex
+					PrimaryDistrict = pickerPrimaryDistrict.SelectedIndex,
+					SecondaryDistrict = pickerSecondaryDistrict.SelectedIndex
 				};
 
 				// The vessel is checked with the service before anything is posted. A failed check
@@ -258,9 +258,9 @@ namespace DrataTo
 			if (formType == Enums.FormType.LampukiFishingLicense)
 			{
 				layoutViews.Children.Add(new CustomLabel { Text = AppResources.PrimaryDistrict.ToUpper() });
-				layoutViews.Children.Add(pickerRendererPrimary);
+				layoutViews.Children.Add(pickerPrimaryDistrict);
 				layoutViews.Children.Add(new CustomLabel { Text = AppResources.SecondaryDistrict.ToUpper() });
-				layoutViews.Children.Add(pickerRendererSecondary);
+				layoutViews.Children.Add(pickerSecondaryDistrict);
 			}
 
 				layoutViews.Children.Add(btnSubmit);

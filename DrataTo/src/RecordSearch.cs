@@ -104,11 +104,11 @@ namespace DrataTo
                 Padding = new Thickness(10, OnPlatform<int>(20, 20, 0), 10, 10),
             };
 
-			var label1 = new CustomLabel() { Text = bEnglish ? "Select Order" : "Agħażel l-ordni", FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) };
+			var labelOrder = new CustomLabel() { Text = bEnglish ? "Select Order" : "Agħażel l-ordni", FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) };
             // In phylum mode the order filter is hidden, and searches send -1 as the order.
             if (!bFilterByPhylum)
             {
-                mainStack.Children.Add(label1);
+                mainStack.Children.Add(labelOrder);
                 mainStack.Children.Add(pickerOrder);
             }
             mainStack.Children.Add(searchbar);

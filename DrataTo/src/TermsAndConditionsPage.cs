@@ -19,7 +19,7 @@ namespace DrataTo
 			// the WebView.
 			double height = 1000;
 
-			var tregister = new WebView { VerticalOptions = LayoutOptions.FillAndExpand };
+			var webView = new WebView { VerticalOptions = LayoutOptions.FillAndExpand };
 			var source = new HtmlWebViewSource ();
 
 
@@ -111,14 +111,14 @@ namespace DrataTo
 			source.Html = bEnglish ? contentEn : contentMt;
 
 
-			tregister.Source = source;
-			tregister.HeightRequest = height;
+			webView.Source = source;
+			webView.HeightRequest = height;
 
 			StackLayout contentLayout = new StackLayout {
 				Padding = new Thickness (10.0, OnPlatform(30, 20, 0), 10.0, 10.0),
 				Children = 
 				{ 
-					tregister,
+					webView,
 				}
 			};
 

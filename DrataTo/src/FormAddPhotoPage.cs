@@ -281,8 +281,7 @@ namespace DrataTo
                         // is set to an empty string.
                         _marineRecreationalLicenseTO.IdCardPhotoFront = photoResponse.PhotoId;
                         _marineRecreationalLicenseTO.IdCardPhotoBack = "";
-                        var newPage = new ImageGuidePage(PhotoType.License, _marineRecreationalLicenseTO);
-                        await Navigation.PushAsync(newPage);
+                        await Navigation.PushAsync(new ImageGuidePage(PhotoType.License, _marineRecreationalLicenseTO));
                     }
                     else if (_phototype == PhotoType.License)
                     {

@@ -222,9 +222,7 @@ namespace DrataTo
             // renewal page.
             MessagingCenter.Subscribe<FormListPage, ProfessionalForm>(this, "ShowForm", (sender, arg) =>
             {
-                var tappedForm = arg;
-
-                Navigation.PushAsync(new VesselRenewalFishingFormPage(tappedForm));
+                Navigation.PushAsync(new VesselRenewalFishingFormPage(arg));
                 return;
             });
 

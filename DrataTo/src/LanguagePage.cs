@@ -93,9 +93,7 @@ namespace DrataTo
 				}
 			};
 
-			View content = main;
-
-			Content = content;
+			Content = main;
 
 		}
 

@@ -131,8 +131,7 @@ namespace DrataTo
                 {
                     // The captured parkUrl is the already-resolved absolute address, so
                     // ParkMapPage gets it unchanged.
-                    var newpage = new ParkMapPage(parkUrl);
-                    await Navigation.PushAsync((newpage));
+                    await Navigation.PushAsync(new ParkMapPage(parkUrl));
                 };
                 parkImage.GestureRecognizers.Add(tapGestureRecognizer);
                 iOSParkImage.GestureRecognizers.Add(tapGestureRecognizer);
@@ -267,7 +266,7 @@ namespace DrataTo
             // BaseUrl comes from the platform IBaseUrl service, so relative src values resolve
             // against the platform's local content folder; an absolute url ignores it.
             htmlwebViewSource.BaseUrl = DependencyService.Get<IBaseUrl>().Get();
-            webview.Source = (htmlwebViewSource);
+            webview.Source = htmlwebViewSource;
             Content = webview;
 
         }

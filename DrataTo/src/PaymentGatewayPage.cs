@@ -214,11 +214,9 @@ namespace DrataTo
 
         void ShowLoginPage(string siteurl)
         {
-            var myUrl = siteurl;
-
             var webView = new WebView()
             {
-                Source = myUrl,
+                Source = siteurl,
             };
             
             // Every page load inside the web view shows the spinner, and Navigated hides it again.

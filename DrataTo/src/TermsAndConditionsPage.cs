@@ -149,8 +149,7 @@ namespace DrataTo
 				}
 			};
 
-			View content = main;
-			Content = content;
+			Content = main;
 		}
 
 		/// <summary>
